@@ -25,6 +25,10 @@ namespace cog
         public static Texture2D DialogTexture;
         public static Texture2D ItemTexture;
 
+        // The back buffer, and that screen in 64-pixel tiles rounded up.
+        public const int RESW = 1280, RESH = 720;
+        public const int MAX_WIDTH_TILES = (RESW + 63) / 64, MAX_HEIGHT_TILES = (RESH + 63) / 64;
+
         public CogGame()
         {
             graphics = new GraphicsDeviceManager(this);
@@ -37,8 +41,8 @@ namespace cog
 
         protected override void Initialize()
         {
-            graphics.PreferredBackBufferWidth = 1280;
-            graphics.PreferredBackBufferHeight = 720;
+            graphics.PreferredBackBufferWidth = RESW;
+            graphics.PreferredBackBufferHeight = RESH;
             graphics.ApplyChanges();
 
 
@@ -70,6 +74,7 @@ namespace cog
             // Collision is sized from the tileset's pixel dimensions, so replacing the tileset
             // image changes collision setup.
             Gameplay.Collision.Initialize(tileset.Width, tileset.Height);
+            LevelIntros.Init();
 
             // Setup the state manager
             stateMan.SetState(new States.SplashScreenState());
@@ -104,7 +109,7 @@ namespace cog
 
         public static string NormPath(string Path)
         {
-            return Path;
+            return Path.Replace('\\', System.IO.Path.DirectorySeparatorChar);
         }
 
         /// <summary>

@@ -226,7 +226,7 @@ namespace cog.States
             player.VIT += CollHeart;
             // XP first so level and maxima are set before health and magic are clamped against
             // them.
-            player.AddXp(Parent.Save.Data.PlayerXP);
+            player.AddXp(Parent.Save.Data.PlayerXP, null);
             player.Health = Parent.Save.Data.PlayerHealth;
             player.Magic = Parent.Save.Data.PlayerMagic;
             // A dead or zero-health save refills magic too, not only health.
