@@ -80,6 +80,22 @@ namespace cog.Tests
             batch.End();
         }
 
+        /// <summary>Draws the current state into a render target and reads one pixel of it.</summary>
+        public Color PixelAt(int x, int y)
+        {
+            GraphicsDevice device = Game.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, CogGame.RESW, CogGame.RESH))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                Draw();
+                device.SetRenderTarget(null);
+                Color[] pixel = new Color[1];
+                target.GetData(0, new Rectangle(x, y, 1, 1), pixel, 0, 1);
+                return pixel[0];
+            }
+        }
+
         /// <summary>A save device obtained for pad 0, with fresh data, as the title screen leaves it.</summary>
         public void FreshSave()
         {
