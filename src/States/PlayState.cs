@@ -175,12 +175,12 @@ namespace cog.States
                 if (LevelIntros.Collectables[i + 3] && Parent.Save.Data.UnlockCrests[i / 5]) CollCrest++;
                 if (LevelIntros.Collectables[i + 4])
                 {
-                    // Levels 7, 14 and 18 map to Glenn flags 1 to 3; every other level's Glenn
-                    // slot maps to flag 0.
-                    if (i == 5 * 7 && Parent.Save.Data.UnlockGlenn[1]) CollGlenn1 = true;
-                    else if (i == 5 * 14 && Parent.Save.Data.UnlockGlenn[2]) CollGlenn2 = true;
-                    else if (i == 5 * 18 && Parent.Save.Data.UnlockGlenn[3]) CollGlenn3 = true;
-                    else if (Parent.Save.Data.UnlockGlenn[0]) CollGlenn0 = true;
+                    // EntityFactory's numbering: level 7 gives Glenn flag 0, 14 gives 3, 18 gives
+                    // 2, and every other level's Glenn slot gives flag 1.
+                    if (i == 5 * 7 && Parent.Save.Data.UnlockGlenn[0]) CollGlenn0 = true;
+                    else if (i == 5 * 14 && Parent.Save.Data.UnlockGlenn[3]) CollGlenn3 = true;
+                    else if (i == 5 * 18 && Parent.Save.Data.UnlockGlenn[2]) CollGlenn2 = true;
+                    else if (Parent.Save.Data.UnlockGlenn[1]) CollGlenn1 = true;
                 }
             }
         }
