@@ -161,7 +161,7 @@ namespace cog.Tests
         public void TheExitEndsTheStageAndAUnlocksTheNext()
         {
             PlayState p = play();
-            Travel(game, p, 77 * 64 - 48);
+            Travel(game, p, 95 * 64 - 48);
             Assert.Equal(Color.DarkGreen, game.PixelAt(640, 700));
             game.Press(Keys.Z);
             game.Step(0);

@@ -63,7 +63,7 @@ namespace cog.Tests
 
             LevelData first = LevelLoader.Load("levels\\1-1\\");
             Assert.Equal(2, first.Paths.Count);
-            Assert.Equal(new[] { new Point(3648, 192), new Point(3648, 512) }, first.Paths[0]);
+            Assert.Equal(new[] { new Point(4160, 192), new Point(4160, 512) }, first.Paths[0]);
             LevelSprite lever = first.Sprites.Single(s => s.Name == "Lever");
             Assert.Equal("1", lever.Properties["channel"]);
             Assert.Equal(0, first.Sprites.Single(s => s.Name == "Stomper").PathId);
