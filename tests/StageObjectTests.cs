@@ -152,6 +152,8 @@ namespace cog.Tests
             Assert.DoesNotContain(play.entities, e => e is ItemDarkenedLight);
             Assert.Equal(2, play.player.STR);
             Assert.Equal(2, play.player.DEF);
+            Assert.Equal(maxHealth + 25, play.player.MaxHealth);
+            Assert.Equal(2, play.player.Damage);
         }
 
         [Fact]

@@ -224,6 +224,7 @@ namespace cog.States
             player.STR += CollMedal;
             player.DEF += CollCrest;
             player.VIT += CollHeart;
+            player.PopulateStats();
             // XP first so level and maxima are set before health and magic are clamped against
             // them.
             player.AddXp(Parent.Save.Data.PlayerXP, null);
