@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -80,8 +81,8 @@ namespace cog
             string[] splitOrigin = strOrigin.Split(' ');
             frame.Rect = new Rectangle(int.Parse(split[0]), int.Parse(split[1]), int.Parse(split[2]), int.Parse(split[3]));
             frame.Origin = new Point(int.Parse(splitOrigin[0]), int.Parse(splitOrigin[1]));
-            frame.Rotation = MathHelper.ToRadians(float.Parse(rot));
-            frame.FrameLength = float.Parse(strLen);
+            frame.Rotation = MathHelper.ToRadians(float.Parse(rot, CultureInfo.InvariantCulture));
+            frame.FrameLength = float.Parse(strLen, CultureInfo.InvariantCulture);
             return frame;
         }
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using cog.Gameplay;
 using cog.States;
@@ -74,8 +75,20 @@ namespace cog.Tests
         public void AnimatedSpriteParsesCommentsAndAdvancesFramesCarryingTime()
         {
             AnimatedSprite sprite = new AnimatedSprite();
-            sprite.Load(game.Game.Content, "game\\player # texture\r\n\r\nwalk\n2\n0 0 10 10\n1 2\n90\n0.1\n10 0 10 10\n0 0\n0\n0.2\n" +
-                "Still\n1\n0 0 5 5\n0 0\n0\n0\n");
+            // Animation files write decimals with a point, whatever the player's locale.
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                sprite.Load(game.Game.Content, "game\\player # texture\r\n\r\nwalk\n2\n0 0 10 10\n1 2\n90\n0.1\n10 0 10 10\n0 0\n0\n0.2\n" +
+                    "Still\n1\n0 0 5 5\n0 0\n0\n0\n");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            }
             Assert.Equal(2, sprite.animations.Length);
             Assert.Equal(new Rectangle(10, 0, 10, 10), sprite.animations[0].Frames[1].Rect);
             Assert.Equal(new Point(1, 2), sprite.animations[0].Frames[0].Origin);

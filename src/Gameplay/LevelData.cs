@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -114,8 +115,8 @@ namespace cog.Gameplay
                             {
                                 // Point coordinates are shifted by the level offset so they match
                                 // sprite coordinates; the float values are truncated toward zero.
-                                points.Add(new Point((int)float.Parse(point.Attribute("x").Value) - data.OffsetX,
-                                                     (int)float.Parse(point.Attribute("y").Value) - data.OffsetY));
+                                points.Add(new Point((int)float.Parse(point.Attribute("x").Value, CultureInfo.InvariantCulture) - data.OffsetX,
+                                                     (int)float.Parse(point.Attribute("y").Value, CultureInfo.InvariantCulture) - data.OffsetY));
                             }
                             data.Paths.Add(points);
                         }
@@ -129,8 +130,8 @@ namespace cog.Gameplay
                             LevelSprite spr = new LevelSprite();
 
                             spr.Name = obj.Attribute("name").Value;
-                            spr.X = (int)float.Parse(obj.Attribute("x").Value) - data.OffsetX;
-                            spr.Y = (int)float.Parse(obj.Attribute("y").Value) - data.OffsetY;
+                            spr.X = (int)float.Parse(obj.Attribute("x").Value, CultureInfo.InvariantCulture) - data.OffsetX;
+                            spr.Y = (int)float.Parse(obj.Attribute("y").Value, CultureInfo.InvariantCulture) - data.OffsetY;
                             spr.Flipped = bool.Parse(obj.Attribute("flip").Value);
                             spr.Spawned = false;
 

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 namespace cog.States
@@ -153,7 +154,7 @@ namespace cog.States
             {
                 levelBackground[i] = Content.Load<Texture2D>(backgrounds[i * 2]);
                 // e.g. a speed of 0.5 gives 32 pixels per second.
-                backgroundScrollSpeed[i] = (int)(float.Parse(backgrounds[i * 2 + 1]) * 64);
+                backgroundScrollSpeed[i] = (int)(float.Parse(backgrounds[i * 2 + 1], CultureInfo.InvariantCulture) * 64);
             }
         }
         /// <summary>
