@@ -73,8 +73,9 @@ namespace cog.Gameplay.Environment
             // go forward
             position += delta;
             // A large step can cross several segments, so the loop carries the leftover distance
-            // into each following segment. Two identical consecutive points make distance 0, and
-            // then this loop never ends.
+            // into each following segment. Zero-length segments are passed over; a path whose
+            // points are all the same stops the loop once it is back at its first node.
+            int startnode = pathnode;
             while (position > distance)
             {
                 // if we're past the end
@@ -94,6 +95,8 @@ namespace cog.Gameplay.Environment
                 else
                     two = Path[pathnode + 1];
                 distance = PointDistance(one, two);
+                if (pathnode == startnode && distance == 0)
+                    break;
             }
             
             // determine our position from the percentage that we are towards the end
