@@ -84,9 +84,9 @@ namespace cog.Gameplay.Enemy
             attackTestL = new Rectangle(-160, 84, 160 + 192, 107);
             attackTestR = new Rectangle(96, 84, 160 + 192, 107);
 
-            // Chase zone starts 288 px left of the origin and is 480 px wide, so it reaches 192 px
+            // Chase zone starts 288 px left of the origin and is 672 px wide, so it reaches 192 px
             // past the right edge of the 192 px frame.
-            chaseBox = new Rectangle(-3 * 96, boundingBox.Y, 480, 107);
+            chaseBox = new Rectangle(-3 * 96, boundingBox.Y, 480 + 192, 107);
 
             movingDirection = false;
 
