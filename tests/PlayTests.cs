@@ -67,6 +67,11 @@ namespace cog.Tests
             game.Hold(1.5);
             Assert.InRange(p.player.Position.Y, 512, 513);
             Assert.False(p.player.Dead);
+            // The right edge of the 32-tile stage stops the box (x 48 to 86 in the sprite).
+            p.player.Position = new Vector2(32 * 64 - 120, 512);
+            game.Hold(0.5, Keys.Right);
+            Assert.InRange(p.player.Position.X, 32 * 64 - 86 - 1, 32 * 64 - 86);
+            Assert.False(p.player.Dead);
         }
 
         [Fact]

@@ -577,9 +577,9 @@ namespace cog.Gameplay
             {
                 velocity.X = (-boundingBox.X - Position.X) / deltaTime;
             }
-            else if (velocity.X > ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * 64)) / deltaTime)
+            else if (velocity.X > ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * 64) - Position.X) / deltaTime)
             {
-                velocity.X = ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * 64)) / deltaTime;
+                velocity.X = ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * 64) - Position.X) / deltaTime;
             }
 
             float currentGravity;
