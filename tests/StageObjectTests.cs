@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using cog.Gameplay;
 using cog.Gameplay.Enemy;
 using cog.Gameplay.Environment;
@@ -80,6 +81,17 @@ namespace cog.Tests
             slash(skelves, skelves.Position.X + 96 < play.player.Position.X + 64, 30);
             Assert.True(skelves.Dead);
             Assert.Equal(2, play.player.XP);
+        }
+
+        [Fact]
+        public void SkelvesChasesAPlayerJustPastTheRightOfItsFrame()
+        {
+            Skelves skelves = meet<Skelves>(43 * 64 - 100);
+            skelves.Position = new Vector2(2750, 448);
+            play.player.Position = new Vector2(3040, 512);
+            game.Hold(1);
+            // Chasing, it stays pressed against the pen's right wall instead of turning back.
+            Assert.InRange(skelves.Position.X, 2820, 2830);
         }
 
         [Fact]
@@ -209,6 +221,16 @@ namespace cog.Tests
             Assert.NotEqual(x, play.player.Position.X);
             Assert.InRange(platform.Position.X, 77 * 64, 84 * 64);
             Assert.False(play.player.Dead);
+        }
+
+        [Fact]
+        public void APlatformOnAOnePointPathStaysAtIt()
+        {
+            Entity platform = EntityFactory.CreateEnemy(play, new Dictionary<string, string>(), "MovingPlatform0", Vector2.Zero, false);
+            platform.Path = new List<Point> { new Point(320, 256) };
+            Task update = Task.Run(() => platform.Update(new GameTime(default, System.TimeSpan.FromSeconds(GameFixture.Frame)), null));
+            Assert.True(update.Wait(5000));
+            Assert.Equal(new Vector2(320, 256), platform.Position);
         }
 
         [Fact]
