@@ -278,8 +278,7 @@ namespace cog.States
                 CameraY = data.Height * 64 - gutter - CogGame.RESH;
         }
         /// <summary>
-        /// A template spawns at most once until its entity despawns; LevelSprite is copied back
-        /// because it is stored by value in the list.
+        /// A template spawns at most once until its entity despawns.
         /// </summary>
         private void SpawnTemplate(int index)
         {
@@ -307,7 +306,7 @@ namespace cog.States
                 if (sprite.Spawned) continue;
                 if (sprite.SpawnDelay > 0)
                 {
-                    // The delay is decremented on a local copy that is never written back.
+                    // LevelSprite is a class, so the delay counts down on the template itself.
                     sprite.SpawnDelay -= delta;
                     continue;
                 }
@@ -339,7 +338,7 @@ namespace cog.States
             entities.RemoveAt(index);
             if (ent.TemplateIndex == -1) return;
             LevelSprite sprite = entTemplates[ent.TemplateIndex];
-            // These changes are made to a local copy and never written back to entTemplates.
+            // LevelSprite is a class, so this resets the template itself for a later respawn.
             sprite.Spawned = false;
             sprite.SpawnDelay = 1;
         }
