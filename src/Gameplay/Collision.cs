@@ -84,15 +84,14 @@ namespace cog.Gameplay
 
         public static Rectangle RectangleIntersection(Rectangle r1, Rectangle r2)
         {
-            // Uses the smaller width and height, not the true overlap size.
-            return new Rectangle(Math.Max(r1.X, r2.X), Math.Max(r1.Y, r2.Y), Math.Min(r1.Width, r2.Width), Math.Min(r1.Height, r2.Height));
+            int x = Math.Max(r1.X, r2.X), y = Math.Max(r1.Y, r2.Y);
+            return new Rectangle(x, y, Math.Min(r1.Right, r2.Right) - x, Math.Min(r1.Bottom, r2.Bottom) - y);
         }
 
         public static bool CollisionTest(Point Point, Vector2 Offset, LevelLayer Layer, CollisionData HitTest)
         {
-            // Integer division rounds toward zero, so -1 to -63 map to tile 0; the negative check
-            // only catches -64 and below.
-            int x = (int)(Point.X + Offset.X) / TileWidth, y = (int)(Point.Y + Offset.Y) / TileHeight;
+            // Rounds down, so points left of or above the map give negative tiles and no collision.
+            int x = (int)Math.Floor((Point.X + Offset.X) / TileWidth), y = (int)Math.Floor((Point.Y + Offset.Y) / TileHeight);
             if (x < 0 || y < 0)
                 return false;
             if (x >= Layer.Width || y >= Layer.Height)

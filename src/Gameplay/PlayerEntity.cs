@@ -285,8 +285,8 @@ namespace cog.Gameplay
                 Rectangle boundingBox = whoDied.GetBoundingBox();
                 Vector2 dropPosition = new Vector2()
                 {
-                    X = whoDied.Position.X + ((boundingBox.X + boundingBox.Width) / 2),
-                    Y = whoDied.Position.Y + ((boundingBox.Y + boundingBox.Height) / 2)
+                    X = whoDied.Position.X + boundingBox.X + (boundingBox.Width / 2),
+                    Y = whoDied.Position.Y + boundingBox.Y + (boundingBox.Height / 2)
                 };
                 Drop(dropPosition);
             }
@@ -855,7 +855,7 @@ namespace cog.Gameplay
                 }
             }
 
-            if (Play.Parent.Input.ButtonPressed(Buttons.Y))
+            if (!Dead && Play.Parent.Input.ButtonPressed(Buttons.Y))
             {
                 UseMagic(groundCollide);
             }

@@ -197,7 +197,8 @@ namespace cog.States
                 else
                     Position = new Vector2(700, 244);
 
-                spriteBatch.Draw(cursorTexture, Position, Color.White);
+                if (doDrawCursor)
+                    spriteBatch.Draw(cursorTexture, Position, Color.White);
             }
 
             //Draw the selector cursors

@@ -371,6 +371,7 @@ namespace cog.States
         public override void Unload(ContentManager Content)
         {
             pause.Unload(Content);
+            PixelTexture.Dispose();
         }
         private void SaveGame()
         {

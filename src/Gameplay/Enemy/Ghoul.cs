@@ -96,6 +96,9 @@ namespace cog.Gameplay.Enemy
 
          velocity.X = 0f;
 
+         if (hurtTime > 0f)
+            hurtTime -= elapsedTime;
+
          Rectangle playerBB = Play.player.GetBoundingBox();
 
          bool collisionSpikes;
