@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using cog.Gameplay;
 using cog.Gameplay.Enemy;
 using cog.Gameplay.Environment;
@@ -228,8 +228,9 @@ namespace cog.Tests
         {
             Entity platform = EntityFactory.CreateEnemy(play, new Dictionary<string, string>(), "MovingPlatform0", Vector2.Zero, false);
             platform.Path = new List<Point> { new Point(320, 256) };
-            Task update = Task.Run(() => platform.Update(new GameTime(default, System.TimeSpan.FromSeconds(GameFixture.Frame)), null));
-            Assert.True(update.Wait(5000));
+            Thread update = new Thread(() => platform.Update(new GameTime(default, System.TimeSpan.FromSeconds(GameFixture.Frame)), null)) { IsBackground = true };
+            update.Start();
+            Assert.True(update.Join(5000));
             Assert.Equal(new Vector2(320, 256), platform.Position);
         }
 
