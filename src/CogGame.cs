@@ -216,16 +216,16 @@ namespace cog
             {
                 // The height of one glyph is used as the line height for the centred multi-line
                 // layout.
-                int mymax = (int)PSFont.MeasureString(@"X").Y;
-                Vector2 real = Position;
-                real.X += 405;
+                int lineHeight = (int)PSFont.MeasureString(@"X").Y;
+                Vector2 linePos = Position;
+                linePos.X += 405;
                 // The text starts one line below 64 and is centred on X + 405, which is about the
                 // middle of the window.
-                real.Y += 64 + mymax;
+                linePos.Y += 64 + lineHeight;
                 foreach (string line in Text.Split('\n'))
                 {
-                    DrawCenteredString(spriteBatch, line, (int)real.X, (int)real.Y, PSFont);
-                    real.Y += mymax;
+                    DrawCenteredString(spriteBatch, line, (int)linePos.X, (int)linePos.Y, PSFont);
+                    linePos.Y += lineHeight;
                 }
             }
             // The first button is always drawn; the second one only appears when the dialog offers

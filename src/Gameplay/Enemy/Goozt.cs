@@ -151,10 +151,10 @@ namespace cog.Gameplay.Enemy
 
             Vector2 dir = new Vector2(0, 1);
 
-            bool ignoreThis = Collision.TryMove(boundingBox, Position, dir, colLayer,
+            bool onGround = Collision.TryMove(boundingBox, Position, dir, colLayer,
                 null, out spike).Y == Position.Y;
 
-            if (ignoreThis)
+            if (onGround)
                 velocity.Y = 0f;
 
             if (hurtTime <= 0)

@@ -151,20 +151,20 @@ namespace cog.Gameplay.Enemy
             // Probes one pixel down before moving; if it cannot move, the enemy is standing on
             // something. It turns at a ledge edge only when grounded, so it does not flip back and
             // forth in mid-air.
-            bool ignoreThis = Collision.TryMove(boundingBox, Position, dir, colLayer, null, out spike).Y == Position.Y;
+            bool onGround = Collision.TryMove(boundingBox, Position, dir, colLayer, null, out spike).Y == Position.Y;
 
             if (movingDirection)
             {
                 if (Collision.CollisionTest(fallTestR, Position, colLayer, CollisionData.Top))
                     velocity.X = moveSpeed;
-                else if (ignoreThis)
+                else if (onGround)
                     movingDirection = false;
             }
             else
             {
                 if (Collision.CollisionTest(fallTestL, Position, colLayer, CollisionData.Top))
                     velocity.X = -moveSpeed;
-                else if (ignoreThis)
+                else if (onGround)
                     movingDirection = true;
             }
 
@@ -211,11 +211,11 @@ namespace cog.Gameplay.Enemy
                 Hurt(spikeDamage);
             }
 
-            ignoreThis = Collision.TryMove(boundingBox, Position, dir, colLayer,
+            onGround = Collision.TryMove(boundingBox, Position, dir, colLayer,
                 null, out spike).Y == Position.Y;
 
             // Standing on ground clears the fall speed so it does not build up while grounded.
-            if (ignoreThis)
+            if (onGround)
                 velocity.Y = 0f;
 
             if (hurtTime <= 0)

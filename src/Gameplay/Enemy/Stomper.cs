@@ -27,7 +27,7 @@ namespace cog.Gameplay.Enemy
         private float waitTime;
 
         public bool stomping;
-        private bool whatAreWeDoing;
+        private bool initialized;
 
         public Vector2 LastPosition;
 
@@ -75,7 +75,7 @@ namespace cog.Gameplay.Enemy
 
             // One-time setup on the first Update. If node 0 is below node 1 (larger Y), the first
             // leg is a slow rise instead of a stomp.
-            if (!whatAreWeDoing)
+            if (!initialized)
             {
                 if (Path.Count != 2)
                     throw new Exception("HEY GUYS THIS THWOMP DOES NOT HAVE EXACTLY TWO PATH NODES");
@@ -83,7 +83,7 @@ namespace cog.Gameplay.Enemy
                 if (Path[0].Y > Path[1].Y)
                     stomping = false;
 
-                whatAreWeDoing = true;
+                initialized = true;
             }
 
             float moveDist = 0.0f;

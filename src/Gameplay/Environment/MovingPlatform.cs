@@ -100,12 +100,12 @@ namespace cog.Gameplay.Environment
             }
             
             // determine our position from the percentage that we are towards the end
-            Point gookis = PointLerp(one, two, position / distance);
+            Point newLocation = PointLerp(one, two, position / distance);
             // LastPosition holds the previous frame position, so the movement of this frame can be
             // worked out from it.
             LastPosition = Position;
-            Position.X = gookis.X;
-            Position.Y = gookis.Y;
+            Position.X = newLocation.X;
+            Position.Y = newLocation.Y;
             base.Update(gameTime, colLayer);
         }
     }
