@@ -194,7 +194,7 @@ namespace cog
 
 			Rectangle dest = new Rectangle((int)offset.X, (int)offset.Y, frame.Rect.Width, frame.Rect.Height);
 
-			spriteBatch.Draw(texture, dest, new Rectangle?(frame.Rect), Microsoft.Xna.Framework.Color.White, frame.Rotation, origin, flipped ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0f);
+			spriteBatch.Draw(texture, dest, frame.Rect, Color.White, frame.Rotation, origin, flipped ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0f);
 		}
         #endregion
     }

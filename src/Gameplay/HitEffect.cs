@@ -20,7 +20,7 @@ namespace cog.Gameplay
 		{
          Layer = 2; //air force
 			Immortal = true;
-			this.Sprite = (AnimatedSprite)Play.LoadSprite(Sprite);
+			this.Sprite = Play.LoadSprite(Sprite);
 			this.Sprite.PlayNew (Animation, "default", false);
 			timeRemain = TimeToLive;
 		}

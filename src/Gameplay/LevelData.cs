@@ -102,7 +102,7 @@ namespace cog.Gameplay
                 {
                     LevelLayer lyr = new LevelLayer();
                     lyr.Name = elem.Attribute("name").Value;
-                    if (lyr.Name.ToString().ToLower() == "path")
+                    if (lyr.Name.ToLower() == "path")
                     {
                         foreach (XElement pathElem in elem.Nodes())
                         {
@@ -121,7 +121,7 @@ namespace cog.Gameplay
                             data.Paths.Add(points);
                         }
                     }
-                    else if (lyr.Name.ToString().ToLower() == "objects")
+                    else if (lyr.Name.ToLower() == "objects")
                     {
                         foreach (XElement obj in elem.Nodes())
                         {
@@ -153,8 +153,8 @@ namespace cog.Gameplay
                                     {
                                         // Names and values are lowercased, so lookups must use
                                         // lowercase. A duplicate name throws.
-                                        spr.Properties.Add(prop.Attribute("name").Value.ToString().ToLower(),
-                                                           prop.Attribute("value").Value.ToString().ToLower());
+                                        spr.Properties.Add(prop.Attribute("name").Value.ToLower(),
+                                                           prop.Attribute("value").Value.ToLower());
                                     }
                                 }
                             }

@@ -163,15 +163,15 @@ namespace cog.Gameplay
             this.crouchBox = new Rectangle(48, 65, 38, 62);
             this.flippedCrouchBox = new Rectangle(128 - crouchBox.X - crouchBox.Width, crouchBox.Y, crouchBox.Width, crouchBox.Height);
 
-            this.Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\player");
+            this.Sprite = Play.LoadSprite("animations\\game\\player");
 
             this.mainSprite = this.Sprite;
 
             this.Sprite.PlayNew(this.Animation, "idle", false);
 
             this.attackAnimations = new AnimatedSprite[2];
-            this.attackAnimations[0] = (AnimatedSprite)Play.LoadSprite("animations\\game\\player_attack_1");
-            this.attackAnimations[1] = (AnimatedSprite)Play.LoadSprite("animations\\game\\player_attack_2");
+            this.attackAnimations[0] = Play.LoadSprite("animations\\game\\player_attack_1");
+            this.attackAnimations[1] = Play.LoadSprite("animations\\game\\player_attack_2");
 
             ResetStats();
 
@@ -246,7 +246,7 @@ namespace cog.Gameplay
             this.Damage = this.STR;
             // DEF 1 gives 1.96x damage taken; the multiplier reaches 1.0 at DEF 25 and would go
             // negative past DEF 50.
-            this.DamageMultiplier = 2f - (float)this.DEF * 0.04f;
+            this.DamageMultiplier = 2f - this.DEF * 0.04f;
             int maxHpNew = 75 + VIT * 25;
             this.Health = this.Health + (maxHpNew - this.MaxHealth);
             this.MaxHealth = maxHpNew;

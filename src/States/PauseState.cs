@@ -40,7 +40,7 @@ namespace cog.States
             cursorTimer = maxCursorTimer;
             doDrawCursor = true;
 
-            cursorSprite = (AnimatedSprite)Play.LoadSprite(@"animations\menu\cursor");
+            cursorSprite = Play.LoadSprite(@"animations\menu\cursor");
             cursorAnimation = new AnimationInstance();
             cursorSprite.PlayNew(cursorAnimation, "blink", false);
         }

@@ -145,12 +145,12 @@ namespace cog.States
 			}
 
             //make all the arrays for the amount of backgrounds we need
-            levelBackground = new Texture2D[Enumerable.Count(backgrounds) / 2];
-            backgroundScrollSpeed = new int[Enumerable.Count(backgrounds) / 2];
-            backgroundX = new float[Enumerable.Count(backgrounds) / 2];
+            levelBackground = new Texture2D[backgrounds.Length / 2];
+            backgroundScrollSpeed = new int[backgrounds.Length / 2];
+            backgroundX = new float[backgrounds.Length / 2];
 
             //load textures and speeds
-            for (int i = 0; i < Enumerable.Count(backgrounds) / 2; i++)
+            for (int i = 0; i < backgrounds.Length / 2; i++)
             {
                 levelBackground[i] = Content.Load<Texture2D>(backgrounds[i * 2]);
                 // e.g. a speed of 0.5 gives 32 pixels per second.
@@ -662,7 +662,7 @@ namespace cog.States
             if ((levelNumber + 1) % 6 == 0)
             {
                 drawPercentBar(spriteBatch, hpBarTexture, new Vector2(935, 142), BossPercent);
-                spriteBatch.Draw(bossBox, new Vector2(861 + 0, 45 + 0), Color.White);
+                spriteBatch.Draw(bossBox, new Vector2(861, 45), Color.White);
                 CogGame.DrawCenteredString(spriteBatch, BossName, 1048, 120, CogGame.MicroFont);
             }
 

@@ -33,7 +33,7 @@ namespace cog.Gameplay.Enemy
         public Petey(States.PlayState Play)
             : base(Play)
         {
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\trap_petey");
+            Sprite = Play.LoadSprite("animations\\game\\trap_petey");
             Sprite.PlayNew(Animation, "idle", false);
 
             Immortal = true;
@@ -195,7 +195,7 @@ namespace cog.Gameplay.Enemy
         public PeteyFireball(States.PlayState Play)
             : base(Play)
         {
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\trap_petey_fireball");
+            Sprite = Play.LoadSprite("animations\\game\\trap_petey_fireball");
             Sprite.PlayNew(Animation, "idle", false);
             boundingBox = new Rectangle(0, 0, 17, 20);
             // When flipped the hit box is moved 13 px to match the mirrored sprite.

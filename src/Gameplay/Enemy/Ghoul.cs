@@ -43,7 +43,7 @@ namespace cog.Gameplay.Enemy
       public Ghoul (PlayState Play, string anim = "_1")
          : base (Play)
       {
-         Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\mob_ghoul" + anim);
+         Sprite = Play.LoadSprite("animations\\game\\mob_ghoul" + anim);
          Sprite.PlayNew (Animation, "idle", false);
          
          Health = 1;

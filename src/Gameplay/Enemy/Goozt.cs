@@ -52,7 +52,7 @@ namespace cog.Gameplay.Enemy
         public Goozt(States.PlayState Play, string anim = "mob_goozt")
             : base(Play)
         {
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\" + anim);
+            Sprite = Play.LoadSprite("animations\\game\\" + anim);
             Sprite.PlayNew(Animation, "idle", false);
 
             Health = 3;

@@ -53,7 +53,7 @@ namespace cog.Gameplay.Enemy
       public Leecher (PlayState Play, string anim = "mob_leecher")
          : base (Play)
       {
-         Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\" + anim);
+         Sprite = Play.LoadSprite("animations\\game\\" + anim);
          Sprite.PlayNew (Animation, "idle", false);
          Health = 1;
          Experience = 1;

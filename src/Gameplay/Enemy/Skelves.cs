@@ -66,7 +66,7 @@ namespace cog.Gameplay.Enemy
         public Skelves(States.PlayState Play, string anim = "mob_skelves")
             : base(Play)
         {
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\" + anim);
+            Sprite = Play.LoadSprite("animations\\game\\" + anim);
             Sprite.PlayNew(Animation, "idle", false);
 
             Health = 6;

@@ -35,7 +35,7 @@ namespace cog.Gameplay.Enemy
             : base(Play)
         {
             DespawnsOffScreen = false;
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\trap_stomper");
+            Sprite = Play.LoadSprite("animations\\game\\trap_stomper");
             Sprite.PlayNew(Animation, "idle", false);
             stomping = true;
             boundingBox = new Rectangle(0, 0, 128, 128);

@@ -12,7 +12,7 @@ namespace cog.Gameplay.Environment
         {
             boundingBox = new Rectangle(0, 0, 64, 192);
             Immortal = true;
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\door");
+            Sprite = Play.LoadSprite("animations\\game\\door");
             Sprite.PlayNew(Animation, "closed", false);
             Solid = true;
         }

@@ -15,7 +15,7 @@ namespace cog.Gameplay.Environment
         {
             // The pickup box is the full 64 by 64 cell, tested against the player's box.
             boundingBox = new Rectangle(0, 0, 64, 64);
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\items");
+            Sprite = Play.LoadSprite("animations\\game\\items");
             Sprite.PlayNew(Animation, animName, false);
             Immortal = true;
         }

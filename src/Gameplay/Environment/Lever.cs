@@ -22,7 +22,7 @@ namespace cog.Gameplay.Environment
             : base(Play)
         {
             boundingBox = new Rectangle(0, 70, 128, 58);
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\lever");
+            Sprite = Play.LoadSprite("animations\\game\\lever");
             Sprite.PlayNew(Animation, "off", false);
 
             // Must stay alive off screen, otherwise doors on its channel could no longer be

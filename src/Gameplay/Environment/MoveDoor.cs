@@ -20,7 +20,7 @@ namespace cog.Gameplay.Environment
         {
             boundingBox = new Rectangle(0, 0, 42, 192);
 
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\mdoor");
+            Sprite = Play.LoadSprite("animations\\game\\mdoor");
 
             Sprite.PlayNew(Animation, "default", false);
 

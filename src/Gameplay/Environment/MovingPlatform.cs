@@ -26,7 +26,7 @@ namespace cog.Gameplay.Environment
             : base(Play)
         {
             DespawnsOffScreen = false;
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\platform");
+            Sprite = Play.LoadSprite("animations\\game\\platform");
             Sprite.PlayNew(Animation, Type, false);
             Immortal = true;
         }

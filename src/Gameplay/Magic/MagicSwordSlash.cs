@@ -13,7 +13,7 @@ namespace cog.Gameplay.Magic
             : base(Play)
         {
             this.Flipped = Flipped;
-            Sprite = (AnimatedSprite)Play.LoadSprite("animations\\game\\magic_slash");
+            Sprite = Play.LoadSprite("animations\\game\\magic_slash");
             Sprite.PlayNew(Animation, Air ? "air" : "default", false);
             dmg = Damage;
             bb = new Rectangle[]{
