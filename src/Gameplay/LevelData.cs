@@ -89,8 +89,8 @@ namespace cog.Gameplay
             data.OffsetY = int.Parse(level.Attribute("miny").Value);
             // The level size is stored in 64 pixel tiles; for example minx 0 and maxx 1280 gives a
             // width of 20. Any remainder is truncated.
-            data.Width = (int.Parse(level.Attribute("maxx").Value) - data.OffsetX) / 64;
-            data.Height = (int.Parse(level.Attribute("maxy").Value) - data.OffsetY) / 64;
+            data.Width = (int.Parse(level.Attribute("maxx").Value) - data.OffsetX) / Collision.TileWidth;
+            data.Height = (int.Parse(level.Attribute("maxy").Value) - data.OffsetY) / Collision.TileHeight;
             data.Layers = new List<LevelLayer>();
             data.Sprites = new List<LevelSprite>();
             data.Paths = new List<List<Point>>();

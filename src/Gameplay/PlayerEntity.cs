@@ -577,9 +577,9 @@ namespace cog.Gameplay
             {
                 velocity.X = (-boundingBox.X - Position.X) / deltaTime;
             }
-            else if (velocity.X > ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * 64) - Position.X) / deltaTime)
+            else if (velocity.X > ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * Collision.TileWidth) - Position.X) / deltaTime)
             {
-                velocity.X = ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * 64) - Position.X) / deltaTime;
+                velocity.X = ((-boundingBox.X - boundingBox.Width) + (colLayer.Width * Collision.TileWidth) - Position.X) / deltaTime;
             }
 
             float currentGravity;
@@ -932,7 +932,7 @@ namespace cog.Gameplay
             }
 
             // Falling below the bottom of the level kills the player outright.
-            if (Position.Y > (colLayer.Height * 64))
+            if (Position.Y > (colLayer.Height * Collision.TileHeight))
             {
                 Health = 0;
                 Dead = true;

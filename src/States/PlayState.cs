@@ -168,7 +168,7 @@ namespace cog.States
             CollHeart = 0;
             CollCrest = 0;
             CollGlenn0 = CollGlenn1 = CollGlenn2 = CollGlenn3 = false;
-            for (int i = 0; i < 30 * 5; i += 5)
+            for (int i = 0; i < SavedData.LevelCount * 5; i += 5)
             {
                 if (LevelIntros.Collectables[i] && Parent.Save.Data.UnlockDLFrags[i / 5]) CollLight++;
                 if (LevelIntros.Collectables[i + 1] && Parent.Save.Data.UnlockMedals[i / 5]) CollMedal++;
@@ -270,12 +270,12 @@ namespace cog.States
 
             if (CameraX < gutter)
                 CameraX = gutter;
-            else if (CameraX > data.Width * 64 - gutter - CogGame.RESW)
-                CameraX = data.Width * 64 - gutter - CogGame.RESW;
+            else if (CameraX > data.Width * Collision.TileWidth - gutter - CogGame.RESW)
+                CameraX = data.Width * Collision.TileWidth - gutter - CogGame.RESW;
             if (CameraY < gutter)
                 CameraY = gutter;
-            else if (CameraY > data.Height * 64 - gutter - CogGame.RESH)
-                CameraY = data.Height * 64 - gutter - CogGame.RESH;
+            else if (CameraY > data.Height * Collision.TileHeight - gutter - CogGame.RESH)
+                CameraY = data.Height * Collision.TileHeight - gutter - CogGame.RESH;
         }
         /// <summary>
         /// A template spawns at most once until its entity despawns.
@@ -505,12 +505,12 @@ namespace cog.States
         }
         private void DrawLayer(SpriteBatch spriteBatch, LevelLayer layer, int w, int h)
         {
-            Rectangle src = new Rectangle(0, 0, 64, 64);
-            Rectangle dest = new Rectangle(0, 0, 64, 64);
+            Rectangle src = new Rectangle(0, 0, Collision.TileWidth, Collision.TileHeight);
+            Rectangle dest = new Rectangle(0, 0, Collision.TileWidth, Collision.TileHeight);
             // Only tiles from the camera's tile to MAX tiles plus one further are drawn, covering
             // a partial tile at each edge.
-            int minX = CameraX / 64;
-            int minY = CameraY / 64;
+            int minX = CameraX / Collision.TileWidth;
+            int minY = CameraY / Collision.TileHeight;
             int maxX = minX + CogGame.MAX_WIDTH_TILES + 1;
             int maxY = minY + CogGame.MAX_HEIGHT_TILES + 1;
             for (int x = 0; x < w; x++)
@@ -523,16 +523,16 @@ namespace cog.States
                         int t = layer.Tiles[x + y * w];
                         // Tile index t sits row-major in a tileset Collision.tilesetWidth tiles
                         // wide.
-                        src.X = t % Collision.tilesetWidth * 64;
-                        src.Y = t / Collision.tilesetWidth * 64;
+                        src.X = t % Collision.tilesetWidth * Collision.TileWidth;
+                        src.Y = t / Collision.tilesetWidth * Collision.TileHeight;
                         Rectangle cameraDest = dest;
                         cameraDest.X -= CameraX;
                         cameraDest.Y -= CameraY;
                         spriteBatch.Draw(tileTexture, cameraDest, src, Color.White);
                     }
-                    dest.Y += 64;
+                    dest.Y += Collision.TileHeight;
                 }
-                dest.X += 64;
+                dest.X += Collision.TileWidth;
             }
         }
 
