@@ -5,7 +5,7 @@ using Xunit;
 
 namespace cog.Tests
 {
-    /// <summary>Jobs J2, J3, J4, J7 and J17: the title menu and level select.</summary>
+    /// <summary>The title menu and level select.</summary>
     [Collection("Game")]
     public class MenuTests
     {

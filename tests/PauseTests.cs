@@ -5,7 +5,7 @@ using Xunit;
 
 namespace cog.Tests
 {
-    /// <summary>Job J15: the pause menu of a real PlayState.</summary>
+    /// <summary>The pause menu of a real PlayState.</summary>
     [Collection("Game")]
     public class PauseTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace cog.Tests
 {
-    /// <summary>Jobs J8, J9, J10, J13, J14, J15 and J16 through the real PlayState and its stages.</summary>
+    /// <summary>Play through the real PlayState and its stages.</summary>
     [Collection("Game")]
     public class PlayTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace cog.Tests
 {
-    /// <summary>The rules the play jobs rest on: collision, level loading, animation, experience.</summary>
+    /// <summary>The rules play rests on: collision, level loading, animation, experience.</summary>
     [Collection("Game")]
     public class RuleTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace cog.Tests
 {
-    /// <summary>Jobs J11 and J12: the enemies, traps and level objects of stage 1-1.</summary>
+    /// <summary>The enemies, traps and level objects of stage 1-1.</summary>
     [Collection("Game")]
     public class StageObjectTests
     {
