@@ -25,9 +25,10 @@ namespace cog
         public static Texture2D DialogTexture;
         public static Texture2D ItemTexture;
 
-        // The back buffer, and that screen in 64-pixel tiles rounded up.
+        // The back buffer, and that screen in level tiles rounded up.
         public const int RESW = 1280, RESH = 720;
-        public const int MAX_WIDTH_TILES = (RESW + 63) / 64, MAX_HEIGHT_TILES = (RESH + 63) / 64;
+        public const int MAX_WIDTH_TILES = (RESW + Gameplay.Collision.TileWidth - 1) / Gameplay.Collision.TileWidth,
+            MAX_HEIGHT_TILES = (RESH + Gameplay.Collision.TileHeight - 1) / Gameplay.Collision.TileHeight;
 
         public CogGame()
         {
